@@ -127,6 +127,19 @@ namespace TORROTO.CommonLibrary.Tests
         }
 
         [Fact]
+        public void RestoreContextUserLeavesThePrincipalWhenTheTicketHasExpired()
+        {
+            var now = new DateTime(2026, 12, 24, 9, 0, 0);
+            var principalSet = false;
+            var stale = new FormsAuthenticationTicket(1, "jdoe", now.AddDays(-31), now.AddDays(-1), false, "Admin|Filer");
+            var authentication = new GatewayWebAuthentication((key, value) => { }, c => { }, t => null, new FixedClock(now), p => principalSet = true, n => new HttpCookie(n, "sealed"), v => stale, () => { }, () => { }, () => 20);
+
+            authentication.RestoreContextUser();
+
+            Assert.False(principalSet);
+        }
+
+        [Fact]
         public void EmptyRightsGiveOneEmptyRole()
         {
             FormsAuthenticationTicket ticket = null;

@@ -1,7 +1,8 @@
 /*
  * Keeps the signed-in GatewayUser in session and issues a Forms Authentication cookie whose
  * encrypted ticket carries the user id and the rights joined with '|'. SetUser writes both; on
- * later requests RestoreContextUser decrypts the cookie to rebuild the request principal, while
+ * later requests RestoreContextUser decrypts the cookie to rebuild the request principal unless
+ * the ticket has expired, while
  * GetUser and AssertSessionExists throw when the session holds no user. Session writes, cookie
  * access, ticket encryption, sign-out, timeout and clock go through delegates set in the
  * constructor, so tests can substitute them.
@@ -122,8 +123,8 @@ namespace TORROTO.CommonLibrary.WebSecurity
         }
 
         /// <summary>
-        /// Leaves the principal unchanged without a cookie; otherwise "Admin|Filer" splits into two
-        /// roles, and empty rights give one empty-string role.
+        /// Leaves the principal unchanged without a cookie or when its ticket has expired by the clock;
+        /// otherwise "Admin|Filer" splits into two roles, and empty rights give one empty-string role.
         /// </summary>
         public void RestoreContextUser()
         {
@@ -131,6 +132,8 @@ namespace TORROTO.CommonLibrary.WebSecurity
             if (authCookie == null) { return; }
 
             var ticket = Decrypt(authCookie.Value);
+            if (ticket.Expiration < _clock.Now) { return; }
+
             SetContextUser(new GenericPrincipal(new GenericIdentity(ticket.Name), ticket.UserData.Split('|')));
         }
 
