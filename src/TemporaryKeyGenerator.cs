@@ -14,15 +14,15 @@ namespace TORROTO.CommonLibrary
         private static readonly RandomNumberGenerator _random = RandomNumberGenerator.Create();
         public string GenerateTemporaryKey()
         {
-            const string chars = "ABCDEFGHJKLMNPQRTUVWXYZ";
-            const string numbers = "ABCDEFGHJKLMNPQRTUVWXYZ2346789";
+            const string letters = "ABCDEFGHJKLMNPQRTUVWXYZ";
+            const string lettersAndDigits = "ABCDEFGHJKLMNPQRTUVWXYZ2346789";
             var token = new StringBuilder();
 
-            token.Append(chars[NextIndex(chars.Length)]);
+            token.Append(letters[NextIndex(letters.Length)]);
 
             for (var i = 0; i < 9; i++)
             {
-                token.Append(numbers[NextIndex(numbers.Length)]);
+                token.Append(lettersAndDigits[NextIndex(lettersAndDigits.Length)]);
             }
 
             return token.ToString();
