@@ -495,8 +495,7 @@ namespace TORROTO.CommonLibrary
                 return false;
             }
 
-            var r = new Regex(patternToValidatePassword);
-            var valid = r.IsMatch(password);
+            var valid = Regex.IsMatch(password, patternToValidatePassword);
 
             if (!valid)
             {
