@@ -448,15 +448,15 @@ namespace TORROTO.CommonLibrary
                 return null;
             }
 
-            var beforeDash = domain.Substring(0, dotIndex);
-            var afterDash = domain.Substring(dotIndex + 1);
+            var beforeDot = domain.Substring(0, dotIndex);
+            var afterDot = domain.Substring(dotIndex + 1);
 
-            if (!VALID_ALPHA.Any(a => beforeDash.Any(n => a == Char.ToUpper(n))))
+            if (!VALID_ALPHA.Any(a => beforeDot.Any(n => a == Char.ToUpper(n))))
             {
                 return null;
             }
 
-            if (!VALID_ALPHA.Any(a => afterDash.Any(n => a == Char.ToUpper(n))) || afterDash.Length < 2)
+            if (!VALID_ALPHA.Any(a => afterDot.Any(n => a == Char.ToUpper(n))) || afterDot.Length < 2)
             {
                 return null;
             }
@@ -521,9 +521,9 @@ namespace TORROTO.CommonLibrary
                 return null;
             }
 
-            var valueAfterFirstHyphen = taxId.IndexOf("-");
+            var hyphenIndex = taxId.IndexOf("-");
 
-            if (valueAfterFirstHyphen != 2 || taxId.Count(t => t == '-') > 1)
+            if (hyphenIndex != 2 || taxId.Count(t => t == '-') > 1)
             {
                 return null;
             }
