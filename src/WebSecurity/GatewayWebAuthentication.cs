@@ -49,7 +49,7 @@ namespace TORROTO.CommonLibrary.WebSecurity
         /// </summary>
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
         public GatewayWebAuthentication()
-            : this(SetContextSessionValue, AddCookieToResponse, FormsAuthentication.Encrypt, new SystemClock(), SetUserOnCurrentContext, GetCookieFromRequest, FormsAuthentication.Decrypt, ClearCurrentHttpSession, (FormsAuthentication.SignOut), GetSessionTimeoutFromContext)
+            : this(SetContextSessionValue, AddCookieToResponse, FormsAuthentication.Encrypt, new SystemClock(), SetUserOnCurrentContext, GetCookieFromRequest, FormsAuthentication.Decrypt, ClearCurrentHttpSession, FormsAuthentication.SignOut, GetSessionTimeoutFromContext)
         {
         }
 
