@@ -2,10 +2,9 @@
  * Keeps the signed-in GatewayUser in session and issues a Forms Authentication cookie whose
  * encrypted ticket carries the user id and the rights joined with '|'. SetUser writes both; on
  * later requests RestoreContextUser decrypts the cookie to rebuild the request principal unless
- * the ticket has expired, while
- * GetUser and AssertSessionExists throw when the session holds no user. Session writes, cookie
- * access, ticket encryption, sign-out, timeout and clock go through delegates set in the
- * constructor, so tests can substitute them.
+ * the ticket has expired, while GetUser and AssertSessionExists throw when the session holds no
+ * user. Session writes, cookie access, ticket encryption, sign-out, timeout and clock go through
+ * delegates set in the constructor, so tests can substitute them.
  */
 using System;
 using System.Security.Principal;
@@ -123,8 +122,9 @@ namespace TORROTO.CommonLibrary.WebSecurity
         }
 
         /// <summary>
-        /// Leaves the principal unchanged without a cookie or when its ticket has expired by the clock;
-        /// otherwise "Admin|Filer" splits into two roles, and empty rights give one empty-string role.
+        /// Leaves the principal unchanged without a cookie or when its ticket has expired by the
+        /// clock; otherwise "Admin|Filer" splits into two roles, and empty rights give one
+        /// empty-string role.
         /// </summary>
         public void RestoreContextUser()
         {
