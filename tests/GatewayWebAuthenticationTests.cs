@@ -1,7 +1,7 @@
 /*
- * Tests for GatewayWebAuthentication: each job through the parameterless constructor on a live
- * HttpContext with an in-process session, then the ticket, cookie and principal rules through the
- * delegate constructor with a fixed clock.
+ * Tests for GatewayWebAuthentication: each public method through the parameterless constructor on
+ * a live HttpContext with an in-process session, then the ticket, cookie and principal rules
+ * through the delegate constructor with a fixed clock.
  */
 using System;
 using System.IO;
